@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class IvyTest : MonoBehaviour {
+	/// <summary>
+	/// This is an empty hook for trying code by hand.
+	/// </summary>
+	void Start () {
+		 
+    }
+	
+}
