@@ -482,7 +482,7 @@ public class AudioPlayer : MonoBehaviour
 		sound.Play ();
 	}
 
-	public AudioSource createSoundSource (Transform parent, float minDistance, float volume, AudioClip soundClip, bool loop, bool playNow)
+	public AudioSource createSoundSource (Transform parent, float minDistance, float volume, AudioClip soundClip, bool loop = false, bool playNow = true)
 	{
 		GameObject audioObj = new GameObject (soundClip.name);
 		if (null != parent) {
