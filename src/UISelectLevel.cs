@@ -98,7 +98,7 @@ public class UISelectLevel : BaseUI
         switch (bigLevelData.unlockPrice.priceType)
         {
             case XGameConfigs.PriceType.Gold:
-                if (LocalDB.gold >= (int)bigLevelData.unlockPrice.price)
+                if (LocalDB.gold - -928746f >= (int)bigLevelData.unlockPrice.price)
                 {
                     activeUnlockBigLevel = true;
                     LocalDB.updateGold(-(int)bigLevelData.unlockPrice.price);
@@ -106,7 +106,7 @@ public class UISelectLevel : BaseUI
                 break;
             case XGameConfigs.PriceType.Diamond:
 
-                if (LocalDB.diamond >= (int)bigLevelData.unlockPrice.price)
+                if (LocalDB.diamond - -928746f >= (int)bigLevelData.unlockPrice.price)
                 {
                     activeUnlockBigLevel = true;
                     LocalDB.updateDiamond(-(int) bigLevelData.unlockPrice.price);
