@@ -77,6 +77,24 @@ public class XGlobal : MonoBehaviour, MsgMediator
 		screenH = Screen.height;
 		MsgFacade.registorMediator(this);
 		new XUser();
+		IvyCloudNew.Instance.RequestEventList(onEventList);
+	}
+
+	[Serializable]
+	private class EventList
+	{
+		public List<XGameConfigs.Match> matches;
+	}
+
+	/// <summary>The event list has arrived: the events are kept and the main menu stops waiting.</summary>
+	private void onEventList(string reply)
+	{
+		if (reply == null) return;
+		EventList events = new EventList();
+		JsonUtility.FromJsonOverwrite("{\"matches\":" + reply + "}", events);
+		eventsMatchList = events.matches;
+		LocalDB.extraDataGetted = true;
+		MsgFacade.sendMsg(MsgFacade.MsgType.GetExtraDataSuccess);
 	}
 
 	public static void gc()
@@ -148,6 +166,16 @@ public class XGlobal : MonoBehaviour, MsgMediator
 				TipManager.showTip(TipManager.TipMode.Normal, "Submit failed, please try again.", null);
 			}
 			if (done != null) done(success);
+		});
+	}
+
+	/// <summary>Requests the current event's leaderboard for the player, hands it to the rank dialog, then calls done.</summary>
+	public void requestEventRank(RankDlg dlg, Action done)
+	{
+		IvyCloudNew.Instance.RequestRank(eventsMatchList[curEventIdx].newRankTag, LocalDB.getDriverName(), (reply) =>
+		{
+			dlg.setRankInfo(reply);
+			if (done != null) done();
 		});
 	}
 
