@@ -8,7 +8,7 @@ namespace GoogleMobileAds
     /// <summary>What the game asked the ad service to show, in order of the LoadAd calls.</summary>
     public static class AdService
     {
-        public static readonly List<BannerView> Requested = new List<BannerView>();
+        public static List<BannerView> Requested = new List<BannerView>();
     }
 }
 

@@ -1,7 +1,7 @@
 // Plain stand-in for the Unity engine: the player loop. The host program (or a test) registers the
 // scenes by name, loads one, steps frames and forwards input; the engine sends the life-cycle
-// messages to the non-public methods of those names, runs coroutines, moves rigidbodies and
-// destroys objects at the end of the frame.
+// messages (OnDrawGizmos too, as the editor with gizmos on) to the non-public methods of those
+// names, runs coroutines, moves rigidbodies and destroys objects at the end of the frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -144,6 +144,9 @@ namespace UnityEngine
             SendAll("Update");
             ResumeCoroutines(false);
             SendAll("LateUpdate");
+            Gizmos.drawn.Clear();
+            SendAll("OnDrawGizmos");
+            GUI.drawn.Clear();
             SendAll("OnGUI");
             guiClicks.Clear();
             for (int i = 0; i < destroyQueue.Count; i++)

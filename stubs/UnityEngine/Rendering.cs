@@ -226,7 +226,7 @@ namespace UnityEngine
 
     public static class Gizmos
     {
-        /// <summary>What was drawn: kind, position, and the colour or icon name.</summary>
+        /// <summary>What the last frame drew: kind, position, and the colour or icon name.</summary>
         public static readonly List<string> drawn = new List<string>();
         public static Color color { get; set; } = Color.white;
 
@@ -242,7 +242,7 @@ namespace UnityEngine
 
     public static class GUI
     {
-        /// <summary>The textures drawn, with where.</summary>
+        /// <summary>The textures the last frame drew, with where.</summary>
         public static readonly List<KeyValuePair<Rect, Texture>> drawn = new List<KeyValuePair<Rect, Texture>>();
 
         /// <summary>True on the frame the host clicks a button of this label.</summary>
