@@ -109,7 +109,7 @@ public class GameServer
         return "{\"r\":" + (rows.OrderBy(r => r.s).ToList().IndexOf(row) + 1) + ",\"s\":" + row.s + "}";
     }
 
-    /// <summary>The tag's leaderboard for the player: the player's own row first (when there is one), then every row by time.</summary>
+    /// <summary>The tag's leaderboard for the player: the player's own row first (rank 0 while the player has no time), then every row by time.</summary>
     string rank(string tag, string nick)
     {
         List<Row> rows;
@@ -117,7 +117,7 @@ public class GameServer
         List<Row> order = rows.OrderBy(r => r.s).ToList();
         List<string> items = new List<string>();
         int own = order.FindIndex(r => r.i["nick"] == nick);
-        if (own >= 0) items.Add(item(order[own], own + 1));
+        items.Add(own >= 0 ? item(order[own], own + 1) : item(new Row { s = 0, i = new Dictionary<string, string> { { "nick", nick } } }, 0));
         for (int k = 0; k < order.Count; k++) items.Add(item(order[k], k + 1));
         return "[" + string.Join(",", items) + "]";
     }
