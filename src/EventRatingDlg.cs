@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The result of an event race, in place of RatingDlg: the player's time goes to the server for the
