@@ -177,11 +177,8 @@ public static class LocalDB
 	#endregion
 
 	#region free coins
-	public static int freeCoinCount
-	{
-		get { return PlayerPrefs.GetInt("FreeCoinCount", 0); }
-		set { PlayerPrefs.SetInt("FreeCoinCount", value); }
-	}
+	/// <summary>99999 or more turns the free coins off.</summary>
+	public static int freeCoinCount { get { return PlayerPrefs.GetInt("FreeCoinCount", 0); } }
 
 	/// <summary>Seconds since 1970 when the free-coin wait began.</summary>
 	public static long getFreeCoinStartTime() { return long.Parse(PlayerPrefs.GetString("FreeCoinStartTime", "0")); }

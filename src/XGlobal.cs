@@ -88,7 +88,6 @@ public class XGlobal : MonoBehaviour, MsgMediator
 	public static void getFreeGold()
 	{
 		LocalDB.updateGold(instance.freeGold);
-		LocalDB.freeCoinCount = LocalDB.freeCoinCount + 1;
 		LocalDB.updateFreeCoinStartTime(DateTimeOffset.Now.ToUnixTimeSeconds());
 		MsgFacade.sendMsg(MsgFacade.MsgType.UpdateNums);
 	}
