@@ -66,6 +66,17 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Every component of that type on a live, active object.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (GameObject go in Host.LiveObjects())
+            {
+                if (go.activeInHierarchy) found.AddRange(go.GetComponents<T>());
+            }
+            return found.ToArray();
+        }
+
         public static Object Instantiate(Object original) { return Cloner.Clone(original); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
