@@ -171,9 +171,9 @@ public class GarageScene : MonoBehaviour, MsgMediator
 				showMatchList();
 				break;
 			case MsgFacade.MsgType.ShowRankDlg:
-				// The place for the leaderboard request of the current event: its answer goes to
-				// rankDlg.setRankInfo before the dialog shows.
-				rankDlg.show();
+				// The current event's leaderboard goes to the dialog before it shows.
+				if (XGlobal.eventsMatchList.Count > 0) XGlobal.instance.requestEventRank(rankDlg, () => rankDlg.show());
+				else rankDlg.show();
 				break;
 			case MsgFacade.MsgType.UpdateNums:
 				updateNums();

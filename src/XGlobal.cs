@@ -171,7 +171,9 @@ public class XGlobal : MonoBehaviour, MsgMediator
 	/// <summary>Requests the current event's leaderboard for the player, hands it to the rank dialog, then calls done.</summary>
 	public void requestEventRank(RankDlg dlg, Action done)
 	{
-		IvyCloudNew.Instance.RequestRank(eventsMatchList[curEventIdx].newRankTag, LocalDB.getDriverName(), (reply) =>
+		// Until the server has the driver name, the player goes by the name chosen here.
+		string nick = LocalDB.getDriverName().Equals("NoneYsk") ? LocalDB.playerChangedName : LocalDB.getDriverName();
+		IvyCloudNew.Instance.RequestRank(eventsMatchList[curEventIdx].newRankTag, nick, (reply) =>
 		{
 			dlg.setRankInfo(reply);
 			if (done != null) done();

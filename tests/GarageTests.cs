@@ -312,33 +312,31 @@ public class GarageTests : TestGame
     }
 
     [Fact]
-    public void LeaderboardShowsTheHeaderAndCellsOfTheAnswerOrItsFailure()
+    public void LeaderboardShowsTheEventRowsFromTheServerOrItsFailure()
     {
-        XGlobal.eventsMatchList.Add(new XGameConfigs.Match { newRankTag = "E1" });
+        TestServer server = new TestServer();
         Garage();
+        Assert.True(Host.RunUntil(() => XGlobal.eventsMatchList.Count > 0));
         Tap("Garage/Btn-Driver");
-        Tap("DriverInfo/Btn-Rank");
-        Assert.True(On("RankDlg/Board/RankFailed"));
-        Assert.Equal("-1", Txt("RankDlg/BG/Player/RankNum"));
+        Tap("DriverInfo/Btn-Rank", 0);
+        Assert.True(Host.RunUntil(() => At("RankDlg/Board/List/Cell 2") != null));
+        Assert.False(On("RankDlg/Board/RankFailed"));
+        Assert.Equal("0", Txt("RankDlg/BG/Player/RankNum"));
+        Assert.Equal("Player", Txt("RankDlg/BG/Player/Name"));
+        Assert.Equal("00:00:00", Txt("RankDlg/BG/Player/Time"));
+        Assert.Equal("José", Txt("RankDlg/Board/List/Cell 0/Name"));
+        Assert.Equal("Car1", Txt("RankDlg/Board/List/Cell 0/Car"));
+        Assert.Equal("01:01:23", Txt("RankDlg/Board/List/Cell 0/Time"));
+        Assert.Equal("fr", At("RankDlg/Board/List/Cell 0/Country").GetComponent<Image>().sprite.name);
+        Assert.Equal("2", Txt("RankDlg/Board/List/Cell 1/RankNum"));
+        Assert.Equal("global", At("RankDlg/Board/List/Cell 2/Country").GetComponent<Image>().sprite.name);
         Tap("RankDlg/Close");
         Assert.False(On("RankDlg"));
 
-        At("RankDlg").GetComponent<RankDlg>().setRankInfo("[" +
-            "{\"r\":\"3\",\"s\":\"6543\",\"i\":\"{\\\"cid\\\":\\\"us\\\",\\\"nick\\\":\\\"Me\\\",\\\"car\\\":\\\"Car0\\\"}\"}," +
-            "{\"r\":1,\"s\":5000,\"i\":\"{\\\"cid\\\":\\\"de\\\",\\\"nick\\\":\\\"Ann\\\",\\\"car\\\":\\\"Car1\\\",\\\"E1_car\\\":\\\"Car2\\\"}\"}," +
-            "{\"r\":2,\"s\":6000,\"i\":\"{\\\"nick\\\":\\\"Bo\\\",\\\"car\\\":\\\"Car1\\\"}\"}]");
-        Tap("DriverInfo/Btn-Rank");
-        Assert.False(On("RankDlg/Board/RankFailed"));
-        Assert.Equal("3", Txt("RankDlg/BG/Player/RankNum"));
-        Assert.Equal("Me", Txt("RankDlg/BG/Player/Name"));
-        Assert.Equal("01:05:43", Txt("RankDlg/BG/Player/Time"));
-        Assert.Equal("Ann", Txt("RankDlg/Board/List/Cell 0/Name"));
-        Assert.Equal("Car2", Txt("RankDlg/Board/List/Cell 0/Car"));
-        Assert.Equal("00:50:00", Txt("RankDlg/Board/List/Cell 0/Time"));
-        Assert.Equal("de", At("RankDlg/Board/List/Cell 0/Country").GetComponent<Image>().sprite.name);
-        Assert.Equal("2", Txt("RankDlg/Board/List/Cell 1/RankNum"));
-        Assert.Equal("Car1", Txt("RankDlg/Board/List/Cell 1/Car"));
-        Assert.Equal("global", At("RankDlg/Board/List/Cell 1/Country").GetComponent<Image>().sprite.name);
+        server.Dispose();
+        Tap("DriverInfo/Btn-Rank", 0);
+        Assert.True(Host.RunUntil(() => On("RankDlg/Board/RankFailed")));
+        Assert.Equal("-1", Txt("RankDlg/BG/Player/RankNum"));
     }
 
     [Fact]

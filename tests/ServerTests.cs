@@ -1,27 +1,14 @@
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The game's client against the server stand-in, started on a free local port with the sample data.</summary>
 public class ServerTests : TestGame, IDisposable
 {
-    readonly GameServer server = new GameServer();
-
-    public ServerTests()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        server.Start(port, Path.Combine(AppContext.BaseDirectory, "server-data.json"));
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
-    }
+    readonly TestServer server = new TestServer();
 
     public void Dispose()
     {
-        server.Stop();
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+        server.Dispose();
     }
 
     /// <summary>The game's start: the configs, then the XGlobal object (its Awake requests the event list).</summary>
@@ -129,7 +116,7 @@ public class ServerTests : TestGame, IDisposable
 
         XGlobal.eventsMatchList[0].newRankTag = "race01_w2";
         Assert.NotNull(requestRank(dlg));
-        server.Stop();
+        server.Dispose();
         Assert.Null(requestRank(dlg));
         Assert.False(submitName("Zoë"));
         Assert.Equal("NoneYsk", LocalDB.getDriverName());
