@@ -127,6 +127,15 @@ public class GarageScene : MonoBehaviour, MsgMediator
 		loadMatch(bigLv, subLv);
 	}
 
+	/// <summary>The current event's race: the first of the server's events, loaded with the matching panel.</summary>
+	public void onEventRace()
+	{
+		if (XGlobal.eventsMatchList.Count == 0) return;
+		XGlobal.eventRacing = true;
+		XGlobal.curEventIdx = 0;
+		UILoading.LoadGameLevel(XGlobal.instance.curCfgMatch.scene);
+	}
+
 	private void loadMatch(int bigLv, int subLv)
 	{
 		XGlobal.curBigLv = bigLv;

@@ -79,6 +79,7 @@ public static class GarageViews
 
 		Transform garage = (scene.garagePanel = Views.Node(ui, "Garage", false)).transform;
 		Views.Button(garage, "Btn-Race", scene.onQuickRace, "RACE");
+		Views.Button(garage, "Btn-Event", scene.onEventRace, "EVENT");
 		Views.Button(garage, "Btn-Levels", scene.onSelectLevel, "LEVELS");
 		Views.Button(garage, "Btn-Upgrade", () => scene.upgradeCarDlg.show(), "UPGRADE");
 		Views.Button(garage, "Btn-ModShop", () => scene.setPopupState(GarageScene.PopupState.ModShop), "MOD SHOP");
