@@ -18,7 +18,7 @@ public sealed class TestServer : IDisposable
 
     public void Dispose()
     {
+        // The game stays pointed at the closed port: unreachable.
         server.Stop();
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
     }
 }
