@@ -8,6 +8,8 @@ public class FlagMask : MonoBehaviour
 {
 	public static FlagMask instance;
 
+	public GameObject flag;
+
 	private void Awake()
 	{
 		instance = this;
@@ -15,5 +17,11 @@ public class FlagMask : MonoBehaviour
 
 	public void show(float time, Action done)
 	{
+		flag.SetActive(true);
+		StartCoroutine(DelayInvoke.start(() =>
+		{
+			flag.SetActive(false);
+			done();
+		}, time));
 	}
 }

@@ -77,10 +77,11 @@ public static class GameData
 	}
 
 	/// <summary>
-	/// A car: body renderer, the wheel sets "Wheels/Wheel" and "Wheels/WheelN" (each with its four
-	/// wheels), the spoilers "Tails/Tail" and "Tails/TailN"; only set 0 of each is shown.
+	/// A car (also a race's traffic car): body renderer, impact sound, the wheel sets "Wheels/Wheel"
+	/// and "Wheels/WheelN" (each with its four wheels), the spoilers "Tails/Tail" and "Tails/TailN";
+	/// only set 0 of each is shown.
 	/// </summary>
-	private static GameObject CarPrefab(string name, int[] wheels, int[] tails)
+	public static GameObject CarPrefab(string name, int[] wheels, int[] tails)
 	{
 		GameObject car = new GameObject(name);
 		car.transform.parent = Prefabs;
@@ -108,6 +109,8 @@ public static class GameData
 		car.AddComponent<BoxCollider>();
 		XCarController controller = car.AddComponent<XCarController>();
 		controller.bodyRenderer = bodyRenderer;
+		controller.impactSound = car.AddComponent<AudioSource>();
+		controller.impactSound.clip = SceneSetup.Clip(name + " impact", 1);
 		Transform set0 = wheelRoot.Find("Wheel");
 		controller.wheelFL = set0.Find("Wheel_L");
 		controller.wheelFR = set0.Find("Wheel_R");
