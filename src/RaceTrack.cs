@@ -90,6 +90,25 @@ public static class RaceTrack
 		{
 			Views.Button(d, button, null);
 		}
+
+		// The event result: the leaderboard list, filled from an inactive cell template beside it.
+		GameObject evGo = Views.Node(t, "EventRatingDlg", false);
+		EventRatingDlg ev = ui.eventRatingDlg = evGo.AddComponent<EventRatingDlg>();
+		ev.rankReader = evGo.AddComponent<RankDlg>();
+		ev.verticalScrollRect = Views.Node(evGo.transform, "List").AddComponent<LoopVerticalScrollRect>();
+		ev.verticalScrollRect.totalCount = 5;
+		RatePosItem cell = Views.Node(evGo.transform, "Cell", false).AddComponent<RatePosItem>();
+		ev.verticalScrollRect.prefabSource = cell.gameObject;
+		cell.eventRatingDlg = ev;
+		cell.rankNumTxt = Views.Label(cell.transform, "RankNum");
+		cell.rankNumObj = cell.rankNumTxt.gameObject;
+		cell.playerNameTxt = Views.Label(cell.transform, "Name");
+		cell.playerTimeTxt = Views.Label(cell.transform, "Time");
+		cell.carNameTxt = Views.Label(cell.transform, "Car");
+		cell.countryImg = Views.Icon(cell.transform, "Country");
+		cell.upwardObj = Views.Icon(cell.transform, "Upward").gameObject;
+		cell.upwardNum = Views.Label(cell.upwardObj.transform, "Num");
+		Views.Button(evGo.transform, "BtnContinue", ev.onContinue, "CONTINUE");
 		return root;
 	}
 
