@@ -174,15 +174,7 @@ public class GoSpline
     {
         this.nodes = nodes != null ? (Vector3[])nodes.Clone() : new Vector3[0];
         straight = useStraightLines;
-        int segments = Mathf.Max(this.nodes.Length - 1, 0);
-        cumulative = new float[segments * StepsPerSegment + 1];
-        Vector3 prev = evaluate(0);
-        for (int k = 1; k < cumulative.Length; k++)
-        {
-            Vector3 p = evaluate((float)k / StepsPerSegment);
-            cumulative[k] = cumulative[k - 1] + Vector3.Distance(prev, p);
-            prev = p;
-        }
+        cumulative = CatmullRom.Table(evaluate, Mathf.Max(this.nodes.Length - 1, 0), StepsPerSegment);
     }
 
     internal int nodeCount { get { return nodes.Length; } }
@@ -208,16 +200,7 @@ public class GoSpline
     {
         if (cumulative.Length < 2 || pathLength <= 0)
             return 0;
-        float d = Mathf.Clamp01(t) * pathLength;
-        int lo = 0, hi = cumulative.Length - 1;
-        while (hi - lo > 1)
-        {
-            int mid = (lo + hi) / 2;
-            if (cumulative[mid] <= d) lo = mid; else hi = mid;
-        }
-        float span = cumulative[hi] - cumulative[lo];
-        float frac = span > 0 ? (d - cumulative[lo]) / span : 0;
-        return (lo + frac) / StepsPerSegment;
+        return CatmullRom.ParamAt(cumulative, Mathf.Clamp01(t) * pathLength, StepsPerSegment);
     }
 
     Vector3 evaluate(float u)
@@ -231,7 +214,6 @@ public class GoSpline
         if (straight)
             return Vector3.Lerp(p1, p2, f);
         Vector3 p0 = nodes[Mathf.Max(seg - 1, 0)], p3 = nodes[Mathf.Min(seg + 2, n - 1)];
-        return 0.5f * (2f * p1 + (p2 - p0) * f + (2f * p0 - 5f * p1 + 4f * p2 - p3) * (f * f)
-            + (3f * p1 - p0 - 3f * p2 + p3) * (f * f * f));
+        return CatmullRom.Point(p0, p1, p2, p3, f);
     }
 }

@@ -72,14 +72,7 @@ public class Spline : MonoBehaviour
         points = new Vector3[n];
         for (int i = 0; i < n; i++)
             points[i] = splineNodes[i].position;
-        cumulative = new float[n * StepsPerSegment + 1];
-        Vector3 prev = evaluate(0);
-        for (int k = 1; k < cumulative.Length; k++)
-        {
-            Vector3 p = evaluate((float)k / StepsPerSegment);
-            cumulative[k] = cumulative[k - 1] + Vector3.Distance(prev, p);
-            prev = p;
-        }
+        cumulative = CatmullRom.Table(evaluate, n, StepsPerSegment);
     }
 
     // Curve parameter (segment index + fraction, segments from node i to i+1, closing back to 0) at
@@ -89,15 +82,7 @@ public class Spline : MonoBehaviour
         float total = cumulative[cumulative.Length - 1];
         if (total <= 0)
             return 0;
-        float d = (t - Mathf.Floor(t)) * total;
-        int lo = 0, hi = cumulative.Length - 1;
-        while (hi - lo > 1)
-        {
-            int mid = (lo + hi) / 2;
-            if (cumulative[mid] <= d) lo = mid; else hi = mid;
-        }
-        float span = cumulative[hi] - cumulative[lo];
-        return (lo + (span > 0 ? (d - cumulative[lo]) / span : 0)) / StepsPerSegment;
+        return CatmullRom.ParamAt(cumulative, (t - Mathf.Floor(t)) * total, StepsPerSegment);
     }
 
     void segment(float u, out Vector3 p0, out Vector3 p1, out Vector3 p2, out Vector3 p3, out float f)
@@ -118,8 +103,7 @@ public class Spline : MonoBehaviour
         Vector3 p0, p1, p2, p3;
         float f;
         segment(u, out p0, out p1, out p2, out p3, out f);
-        return 0.5f * (2f * p1 + (p2 - p0) * f + (2f * p0 - 5f * p1 + 4f * p2 - p3) * (f * f)
-            + (3f * p1 - p0 - 3f * p2 + p3) * (f * f * f));
+        return CatmullRom.Point(p0, p1, p2, p3, f);
     }
 
     Vector3 derivative(float u)
