@@ -4,8 +4,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The result of an event race, in place of RatingDlg: the player's time goes to the server for the
-/// event's rank tag, the leaderboard read back (by the rank dialog's own reading) fills the list
-/// with RatePosItem cells, and the player's row carries how many places the player rose.
+/// event's rank tag (none when knocked out), the leaderboard read back (by the rank dialog's own
+/// reading) fills the list with RatePosItem cells, and the player's row carries how many places the
+/// player rose.
 /// </summary>
 public class EventRatingDlg : BasePopupUI
 {
@@ -29,8 +30,9 @@ public class EventRatingDlg : BasePopupUI
 		rankInfo = null;
 		rankSuccess = false;
 		XGameConfigs.Match match = XGlobal.eventsMatchList[XGlobal.curEventIdx];
-		int time = Mathf.RoundToInt(RaceScene.instance.playerCarEngine.totalRunTime * 100);
-		IvyCloudNew.Instance.SubmitEventScore(match.newRankTag, time, XGlobal.instance.getCarNameByIdx(LocalDB.curCarIdx), LocalDB.countryCode, LocalDB.getDriverName(), (reply) =>
+		XCarController player = RaceScene.instance.playerCarEngine;
+		int time = Mathf.RoundToInt(player.totalRunTime * 100);
+		Action<string> submitted = (reply) =>
 		{
 			if (reply == null)
 			{
@@ -47,13 +49,21 @@ public class EventRatingDlg : BasePopupUI
 					rankSuccess = true;
 					playerPosIdx = 0;
 					playerRank = int.Parse(rankInfo[0, RankDlg.RANK]);
-					playerRankRiseNum = match.myNewRank < 0 ? 0 : match.myNewRank - playerRank;
+					playerRankRiseNum = match.myNewRank <= 0 ? 0 : match.myNewRank - playerRank;
 					match.myNewRank = playerRank;
 					verticalScrollRect.totalCount = rankInfo.GetLength(0);
 				}
 				verticalScrollRect.RefillCells();
 			});
-		});
+		};
+		// Knocked out while other cars still race (the ranking, held since the race ended, leads with
+		// the car left): no race time to send, the board is read as it is.
+		if (player.eliminated && RaceScene.instance.getAllRankedRacers()[0] != player)
+		{
+			submitted("");
+			return;
+		}
+		IvyCloudNew.Instance.SubmitEventScore(match.newRankTag, time, XGlobal.instance.getCarNameByIdx(LocalDB.curCarIdx), LocalDB.countryCode, XGlobal.instance.getRankName(), submitted);
 	}
 
 	/// <summary>Back to the garage, out of the event mode.</summary>

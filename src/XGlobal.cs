@@ -171,13 +171,17 @@ public class XGlobal : MonoBehaviour, MsgMediator
 	/// <summary>Requests the current event's leaderboard for the player, hands it to the rank dialog, then calls done.</summary>
 	public void requestEventRank(RankDlg dlg, Action done)
 	{
-		// Until the server has the driver name, the player goes by the name chosen here.
-		string nick = LocalDB.getDriverName().Equals("NoneYsk") ? LocalDB.playerChangedName : LocalDB.getDriverName();
-		IvyCloudNew.Instance.RequestRank(eventsMatchList[curEventIdx].newRankTag, nick, (reply) =>
+		IvyCloudNew.Instance.RequestRank(eventsMatchList[curEventIdx].newRankTag, getRankName(), (reply) =>
 		{
 			dlg.setRankInfo(reply);
 			if (done != null) done();
 		});
+	}
+
+	/// <summary>The name the player's event scores are sent and read under: until the server has the driver name, the name chosen here.</summary>
+	public string getRankName()
+	{
+		return LocalDB.getDriverName().Equals("NoneYsk") ? LocalDB.playerChangedName : LocalDB.getDriverName();
 	}
 
 	public void checkMissionProgress()

@@ -21,10 +21,15 @@ public class EventTests : TestGame
         GameObject.Find("GarageScene").GetComponent<GarageScene>().onEventRace();
     }
 
-    /// <summary>The player does not drive: in the event's Elimination match the last car goes out first, which ends the player's race.</summary>
-    static void EndRace()
+    /// <summary>The player does not drive: in the event's Elimination match the last car goes out first, which ends the player's race;
+    /// unless the player, a second after the count-down, passes every node of every lap.</summary>
+    static void EndRace(bool finish)
     {
-        Assert.True(Host.RunUntil(() => GameUI.instance != null && Result.isShow, 30));
+        Assert.True(Host.RunUntil(() => GameUI.instance != null && GameUI.isReady, 30));
+        Host.Run(1);
+        int nodes = XRoadSystem.instance.pathNodes.Length;
+        for (int n = 0; finish && n < XGlobal.instance.curCfgMatch.lap * nodes; n++) RaceScene.instance.playerCarEngine.addDetectedPoint(n % nodes);
+        Assert.True(Host.RunUntil(() => Result.isShow, 30));
     }
 
     [Fact]
@@ -61,11 +66,12 @@ public class EventTests : TestGame
         using TestServer server = new TestServer();
         StartEvent();
         XGlobal.eventsMatchList[0].myNewRank = 4;
-        LocalDB.updateDriverName("Zoë");
-        EndRace();
+        // A new player: the server has no driver name yet, the player goes by the name chosen here.
+        LocalDB.updatePlayerChangedName("Zoë");
+        EndRace(true);
         Assert.True(Host.RunUntil(() => Result.rankSuccess && Result.verticalScrollRect.transform.childCount == 5));
 
-        // Knocked out first, after the first elimination count-down: a time no row beats.
+        // Done in a second: a time no row beats, the player's row carries it.
         Assert.Equal(1, Result.playerRank);
         Assert.Equal(3, Result.playerRankRiseNum);
         Assert.Equal(1, XGlobal.eventsMatchList[0].myNewRank);
@@ -73,6 +79,8 @@ public class EventTests : TestGame
         Assert.Equal("1", CellText(0, "RankNum"));
         Assert.Equal("3", CellText(0, "Upward/Num"));
         Assert.True(Cell(0).Find("Upward").gameObject.activeSelf);
+        Assert.Equal(XUtils.Tools.convertToMinuteTime(Mathf.RoundToInt(RaceScene.instance.playerCarEngine.totalRunTime * 100)), CellText(0, "Time"));
+        Assert.Equal(XGlobal.instance.getCarNameByIdx(0), CellText(0, "Car"));
         Assert.Equal("Zoë", CellText(1, "Name"));
         Assert.False(Cell(1).Find("Upward").gameObject.activeSelf);
         Assert.Equal("José", CellText(2, "Name"));
@@ -90,10 +98,24 @@ public class EventTests : TestGame
         TestServer server = new TestServer();
         StartEvent();
         server.Dispose();
-        EndRace();
+        EndRace(true);
         Assert.True(Host.RunUntil(() => Result.verticalScrollRect.transform.childCount == 5));
         Assert.False(Result.rankSuccess);
         Assert.Null(Result.getRankInfoData());
         for (int i = 0; i < 5; i++) Assert.False(Cell(i).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void KnockedOutPlayerSendsNoTime()
+    {
+        using TestServer server = new TestServer();
+        StartEvent();
+        EndRace(false);
+        Assert.True(Host.RunUntil(() => Result.rankSuccess));
+        // The board as it was: the player's own row without a rank or time, then the three drivers.
+        Assert.Equal(4, Result.verticalScrollRect.totalCount);
+        Assert.Equal(0, Result.playerRank);
+        Assert.Equal("00:00:00", CellText(0, "Time"));
+        Assert.Equal("José", CellText(1, "Name"));
     }
 }
