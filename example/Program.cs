@@ -13,7 +13,7 @@ static class Program
 		SceneSetup.RegisterAll();
 		Host.LoadScene("Garage");
 		Play(0.5f);
-		Console.WriteLine("commands: tap <path> | type <path> <text> | tilt <x> | drag <degrees> | wait <seconds> | screen | quit");
+		Console.WriteLine("commands: tap <path> | press <path> | release <path> | type <path> <text> | tilt <x> | drag <degrees> | wait <seconds> | screen | quit");
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
@@ -25,6 +25,8 @@ static class Program
 				switch (words[0])
 				{
 					case "tap": Tap(arg); break;
+					case "press": Find(arg).SendMessage("OnPress", true); break;
+					case "release": Find(arg).SendMessage("OnPress", false); break;
 					case "type":
 						int space = arg.IndexOf(' ');
 						Find(space < 0 ? arg : arg.Substring(0, space)).GetComponent<InputField>().text = space < 0 ? "" : arg.Substring(space + 1);
@@ -33,7 +35,7 @@ static class Program
 					case "drag": UnityEngine.Object.FindObjectOfType<DragRotate>().Drag(float.Parse(arg)); break;
 					case "wait": Play(float.Parse(arg)); break;
 					case "screen": PrintScreen(); break;
-					case "quit": return;
+					case "quit": Host.Quit(); return;
 					default: Console.WriteLine("unknown command: " + words[0]); break;
 				}
 				Play(0.5f);
@@ -43,6 +45,7 @@ static class Program
 				Console.WriteLine("error: " + e.Message);
 			}
 		}
+		Host.Quit();
 	}
 
 	/// <summary>Steps frames in real time, so that server replies can arrive meanwhile.</summary>

@@ -116,7 +116,7 @@ public class GarageTests : TestGame
     }
 
     [Fact]
-    public void FullUpgradeReachesMaxAndFreeCoinsComeAfterTheirWait()
+    public void FullUpgradeReachesMaxAndFreeCoinsComeAfterTheirWaitAndOutlastAQuit()
     {
         LocalDB.updateDiamond(12);
         long now = System.DateTimeOffset.Now.ToUnixTimeSeconds();
@@ -142,6 +142,12 @@ public class GarageTests : TestGame
         Assert.Equal(100, Gold());
         Assert.Equal("100", Txt("Gold"));
         Assert.False(On("UpgradeCarDlg/Btn-FreeCoin"));
+
+        // Quitting writes what the game had not saved: the next start reads the gold from the file.
+        Host.Quit();
+        Host.Reset();
+        Garage();
+        Assert.Equal("100", Txt("Gold"));
     }
 
     [Fact]

@@ -180,6 +180,7 @@ public class RaceTests : TestGame
     {
         StartRace(0, 0);
         Drive(() => false, 4);
+        GameUI.instance.btnNitro.onClick.Invoke();
         // Brake while steering: a drift, with smoke and skid marks.
         Brake(true);
         Assert.True(Drive(() => Player.state == XCarController.CarState.Drift, 1));
@@ -212,6 +213,17 @@ public class RaceTests : TestGame
         Assert.Equal(0.2f, GameUI.instance.reduceMaintainNum, 3);
         Player.SendMessage("OnCollisionExit", new Collision(rival.gameObject, new ContactPoint[0], Vector3.zero));
         Assert.Equal(RigidbodyConstraints.None, rigid.constraints);
+
+        // A drift fills the spent nitro again; lifting the touch ends it.
+        Assert.False(GameUI.instance.btnNitro.interactable);
+        Input.acceleration = new Vector3(0.5f, 0, 0);
+        Brake(true);
+        for (int i = 0; i < 150 && !GameUI.instance.btnNitro.interactable; i++) Host.Step();
+        Assert.True(GameUI.instance.btnNitro.interactable);
+        Assert.Equal(XCarController.CarState.Drift, Player.state);
+        Brake(false);
+        Host.Step(2);
+        Assert.Equal(XCarController.CarState.DriftOver, Player.state);
 
         // Stopped at a wall: the car flashes, and a second later it is back at the last node passed.
         Input.acceleration = Vector3.zero;

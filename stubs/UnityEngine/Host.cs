@@ -120,6 +120,13 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>What the player does when the application quits: OnApplicationQuit to the scripts, then PlayerPrefs written.</summary>
+        public static void Quit()
+        {
+            SendAll("OnApplicationQuit");
+            PlayerPrefs.Save();
+        }
+
         /// <summary>A click on the OnGUI button of that label in the next frame.</summary>
         public static void ClickGUI(string label) { guiClicks.Add(label); }
 
