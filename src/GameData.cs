@@ -106,7 +106,7 @@ public static class GameData
 		}
 
 		car.AddComponent<Rigidbody>();
-		car.AddComponent<BoxCollider>();
+		car.AddComponent<BoxCollider>().size = new Vector3(2, 1.4f, 4.4f);
 		XCarController controller = car.AddComponent<XCarController>();
 		controller.bodyRenderer = bodyRenderer;
 		controller.impactSound = car.AddComponent<AudioSource>();

@@ -9,6 +9,9 @@ public static class RaceTrack
 	private const int PATH_NODES = 24;
 	// The most cars a race holds: the loading screen lists six.
 	private const int STARTING_POINTS = 6;
+	// The road's sides stand this far right and left of the way, each side in WALLS straight pieces.
+	private const float ROAD_HALF_WIDTH = 8;
+	private const int WALLS = 72;
 
 	/// <summary>
 	/// A point of the track: an ellipse 240 by 180 wide, driven clockwise from its top (t in
@@ -129,6 +132,28 @@ public static class RaceTrack
 			float t = -0.02f - 0.04f * (i / 2);
 			road.AddStartingPoint(Track(t, i % 2 == 0 ? 3 : -3)).transform.rotation = Quaternion.LookRotation(Way(t));
 		}
+
+		// The road sides: walls a metre thick, each piece a little longer than its chord so the
+		// pieces close the corners between them.
+		Transform sides = new GameObject("RoadSides").transform;
+		for (int i = 0; i < WALLS; i++)
+		{
+			foreach (float side in new[] { ROAD_HALF_WIDTH + 0.5f, -ROAD_HALF_WIDTH - 0.5f })
+			{
+				Vector3 a = Track(i * 2 * Mathf.PI / WALLS, side), b = Track((i + 1) * 2 * Mathf.PI / WALLS, side);
+				GameObject wall = GameData.Child(sides, "Wall");
+				wall.tag = "RoadSide";
+				wall.transform.position = (a + b) / 2;
+				wall.transform.rotation = Quaternion.LookRotation(b - a);
+				wall.AddComponent<BoxCollider>().size = new Vector3(1, 2, (b - a).magnitude + 1);
+			}
+		}
+		// One brake region across the road at the bottom of the track, where the turn is widest.
+		GameObject region = new GameObject("BrakeRegion");
+		region.transform.position = Track(Mathf.PI);
+		region.transform.rotation = Quaternion.LookRotation(Way(Mathf.PI));
+		region.AddComponent<BoxCollider>().size = new Vector3(70, 2, 160);
+		region.AddComponent<XRoadBrakeRegion>();
 
 		new GameObject("Skidmarks", typeof(MeshFilter), typeof(MeshRenderer), typeof(XSkidmarks));
 		new GameObject("Main Camera", typeof(Camera), typeof(XCarCamera)).tag = "MainCamera";

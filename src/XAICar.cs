@@ -83,6 +83,7 @@ public class XAICar : XCar
 		carEngine.curTargetIdx = nextNode(roadSystem.GetNearestPathNode(trans.position));
 		trans.LookAt(roadSystem.pathNodes[carEngine.curTargetIdx]);
 		carEngine.runningForward = trans.forward;
+		carEngine.currentSpeed = 0;
 		rigid.velocity = Vector3.zero;
 	}
 }

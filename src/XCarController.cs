@@ -99,6 +99,8 @@ public class XCarController : MonoBehaviour
 	private int lastSkidL = -1;
 	private int lastSkidR = -1;
 	private GameObject driftSmoke;
+	// The brake region the car is in, if any: it caps the top speed.
+	private XRoadBrakeRegion brakeRegion;
 
 	private void Awake()
 	{
@@ -125,7 +127,8 @@ public class XCarController : MonoBehaviour
 		{
 			bodyRenderer.enabled = (int)(Time.time * 10) % 2 == 0;
 		}
-		if (state != CarState.Idle)
+		// The clock stops with the race, whatever state a contact leaves the car in afterwards.
+		if (state != CarState.Idle && !GameUI.levelComplete)
 		{
 			totalRunTime += Time.deltaTime;
 			safeDriveTime += Time.deltaTime;
@@ -136,14 +139,11 @@ public class XCarController : MonoBehaviour
 	/// <summary>
 	/// Speeds up toward the top speed (braking slows down; stopped cars stay), turns by the steer,
 	/// drifts while braking and steering, and sets the rigidbody's velocity along runningForward.
+	/// The speed is the controller's own: a hit that is to slow the car sets currentSpeed.
 	/// </summary>
 	public void FixedUpdate()
 	{
 		float dt = Time.deltaTime;
-		Vector3 v = rigid.velocity;
-		v.y = 0;
-		currentSpeed = v.magnitude;
-
 		bool driftInput = braking && Mathf.Abs(steer) > 0.1f;
 		if (state == CarState.Run && driftInput && currentSpeed > DRIFT_MIN_SPEED)
 		{
@@ -176,20 +176,25 @@ public class XCarController : MonoBehaviour
 		}
 		carAngle = Vector3.Angle(runningForward, trans.forward);
 
-		if (state == CarState.Idle || braking && !drifting)
+		if (state == CarState.Idle || GameUI.levelComplete || braking && !drifting)
 		{
 			currentSpeed = Mathf.MoveTowards(currentSpeed, 0, maxAcceleration * 2 * dt);
 		}
 		else
 		{
 			float top = (topSpeedKPH + (nitroTime > 0 ? nitroAddMaxSpeed : 0)) / 3.6f;
-			currentSpeed = Mathf.MoveTowards(currentSpeed, drifting ? top * 0.9f : top, maxAcceleration * dt);
+			if (brakeRegion != null)
+			{
+				top = Mathf.Min(top, brakeRegion.maxSpeedKPH / 3.6f);
+			}
+			// Above its top speed the car slows as braking does.
+			currentSpeed = Mathf.MoveTowards(currentSpeed, drifting ? top * 0.9f : top, maxAcceleration * (currentSpeed > top ? 2 : 1) * dt);
 		}
 
 		// Off the road surface the car falls; on it, it is held to the road's height.
 		float ground = XRoadSystem.instance.GetNearestPointOnPath(curTargetIdx, trans.position).y;
 		floating = trans.position.y > ground + 0.3f;
-		v = runningForward * currentSpeed;
+		Vector3 v = runningForward * currentSpeed;
 		v.y = floating ? rigid.velocity.y - 9.81f * dt : (ground - trans.position.y) / dt;
 		rigid.velocity = v;
 
@@ -201,6 +206,22 @@ public class XCarController : MonoBehaviour
 		else
 		{
 			lastSkidL = lastSkidR = -1;
+		}
+	}
+
+	private void OnTriggerEnter(Collider other)
+	{
+		if (other.CompareTag("Brake"))
+		{
+			brakeRegion = other.GetComponent<XRoadBrakeRegion>();
+		}
+	}
+
+	private void OnTriggerExit(Collider other)
+	{
+		if (other.CompareTag("Brake"))
+		{
+			brakeRegion = null;
 		}
 	}
 

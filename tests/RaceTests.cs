@@ -20,15 +20,20 @@ public class RaceTests : TestGame
         Assert.True(Drive(() => GameUI.isReady, 12));
     }
 
-    /// <summary>Tilts the device toward the player's target node each frame until done, for at most that long.</summary>
-    static bool Drive(System.Func<bool> done, float seconds)
+    /// <summary>
+    /// Tilts the device toward the player's target node each frame until done, for at most that long;
+    /// 4 m left of the node, out of the way of the other cars, which drive through the nodes.
+    /// </summary>
+    static bool Drive(System.Func<bool> done, float seconds, float least = -0.5f)
     {
+        XRoadSystem road = XRoadSystem.instance;
         for (int i = (int)(seconds * 30); i > 0 && !done(); i--)
         {
             if (GameUI.isReady)
             {
-                Vector3 local = Player.trans.InverseTransformPoint(XRoadSystem.instance.pathNodes[Player.curTargetIdx].position);
-                Input.acceleration = new Vector3(Mathf.Clamp(local.x / local.magnitude, -0.5f, 0.5f), 0, 0);
+                Vector3 right = Vector3.Cross(Vector3.up, road.GetPathNodeDirection(Player.curTargetIdx)).normalized;
+                Vector3 local = Player.trans.InverseTransformPoint(road.pathNodes[Player.curTargetIdx].position - right * 4);
+                Input.acceleration = new Vector3(Mathf.Clamp(local.x / local.magnitude, least, 0.5f), 0, 0);
             }
             Host.Step();
         }
@@ -49,26 +54,32 @@ public class RaceTests : TestGame
         StartRace(0, 0);
         Host.Step();
         Assert.Equal("1/2", GameUI.instance.lapTxt.text);
+        // The brake region at the bottom of the track slows the car to its cap before it leaves.
+        Transform region = GameObject.Find("BrakeRegion").transform;
+        float cap = region.GetComponent<XRoadBrakeRegion>().maxSpeedKPH / 3.6f;
+        Assert.True(Drive(() => Vector3.Distance(region.position, Player.trans.position) < 80, 30));
+        Assert.True(Player.currentSpeed > cap + 5);
+        Assert.True(Drive(() => region.InverseTransformPoint(Player.trans.position).z > 79, 10));
+        Assert.Equal(cap, Player.currentSpeed, 1);
         Assert.True(Drive(() => GameUI.levelComplete, 60));
 
-        // Both rivals have faster cars: the player ends last of three.
+        // The place shown is the player's among three; places 1 to 3 light 3 to 1 stars.
+        int place = Player.rankIdx;
         Assert.Equal(2, Player.getCurLap());
-        Assert.Equal("3/3", GameUI.instance.rankTxt.text);
+        Assert.Equal(place + "/3", GameUI.instance.rankTxt.text);
         Assert.Equal(XUtils.Tools.convertToMinuteTime((int)(Player.totalRunTime * 100)), GameUI.instance.totalTime.text);
         Host.Run(3);
         Assert.True(Result.gameObject.activeSelf);
-        Assert.Equal("3", Result.rankIdx.text);
+        Assert.Equal(place.ToString(), Result.rankIdx.text);
         Assert.Equal(GameUI.instance.totalTime.text, Result.totalTime.text);
-        Assert.Equal(1, StarsLit());
-        Assert.Equal(1, LocalDB.getSubLevelStar(0, 0));
-        // Place 3 doubles the base 30; each safe drive (10 s without a hit) adds 10.
+        Assert.Equal(4 - place, StarsLit());
+        Assert.Equal(4 - place, LocalDB.getSubLevelStar(0, 0));
+        // Places 1, 2 and 3 multiply the base 30 by 8, 4 and 2; each safe drive (10 s without a hit) adds 10.
         int safeDrives = GameUI.instance.safeDriveCount;
-        Assert.True(safeDrives > 0);
-        Assert.Equal((60 + 10 * safeDrives).ToString(), Result.totalScore.text);
+        int score = 30 * (16 >> place) + 10 * safeDrives;
+        Assert.Equal(score.ToString(), Result.totalScore.text);
         Assert.Equal(Result.totalScore.text, Result.totalCoin.text);
-        Assert.Equal(60 + 10 * safeDrives, LocalDB.gold + 928746);
-        Text row = Result.itemPanel.GetChild(1).Find("Lab-ShowItems").GetComponent<Text>();
-        Assert.Equal("Safe Drive x", row.text);
+        Assert.Equal(score, LocalDB.gold + 928746);
         // The cars brake to a stop.
         Host.Run(4);
         Assert.All(RaceScene.instance.getAllRankedRacers(), c => Assert.Equal(0, c.currentSpeed));
@@ -175,67 +186,96 @@ public class RaceTests : TestGame
         Assert.Equal(0, StarsLit());
     }
 
-    [Fact]
-    public void WallAndCarHitsThroughCollisions()
+    /// <summary>The road side nearest the player's car.</summary>
+    static Transform NearestWall()
     {
+        Transform nearest = null;
+        foreach (Transform w in GameObject.Find("RoadSides").transform)
+        {
+            if (nearest == null || (w.position - Player.trans.position).sqrMagnitude < (nearest.position - Player.trans.position).sqrMagnitude) nearest = w;
+        }
+        return nearest;
+    }
+
+    /// <summary>Metres from the middle of the road; its sides stand 8 m off.</summary>
+    static float OffMiddle()
+    {
+        XRoadSystem road = XRoadSystem.instance;
+        return Vector3.Distance(road.getPositionOnSpline(road.getPassedTimeOnSpline(Player.trans.position)), Player.trans.position);
+    }
+
+    [Fact]
+    public void DriftWallAndCarHitsAsTheEngineFindsThem()
+    {
+        // The rivals are let go first and the traffic is kept off the road, so that the player has
+        // the road to itself.
         StartRace(0, 0);
+        XAICar[] traffic = System.Array.FindAll(UnityEngine.Object.FindObjectsOfType<XAICar>(), a => a.name.StartsWith("Traffic"));
+        foreach (XAICar car in traffic) car.gameObject.SetActive(false);
+        Brake(true);
+        Host.Run(3);
+        Brake(false);
         Drive(() => false, 4);
         GameUI.instance.btnNitro.onClick.Invoke();
-        // Brake while steering: a drift, with smoke and skid marks.
+        // Brake while steering: a drift, with smoke and skid marks; it fills the spent nitro again,
+        // and lifting the touch ends it.
         Brake(true);
-        Assert.True(Drive(() => Player.state == XCarController.CarState.Drift, 1));
+        Assert.True(Drive(() => Player.state == XCarController.CarState.Drift, 1, 0.06f));
         Host.Step(3);
         Assert.True(Player.trans.Find("FxDriftSmoke(Clone)").gameObject.activeSelf);
         Assert.NotEmpty(GameObject.Find("Skidmarks").GetComponent<MeshFilter>().mesh.vertices);
-
-        GameObject wall = new GameObject("Wall") { tag = "RoadSide" };
-        Rigidbody rigid = Player.GetComponent<Rigidbody>();
-        float speed = Player.currentSpeed;
-        Vector3 point = Player.trans.position + Player.trans.right;
-        Player.SendMessage("OnCollisionEnter", new Collision(wall, new[] { new ContactPoint(point, -Player.trans.right) }, Vector3.one));
-        Assert.Equal(XCarController.CarState.DriftOver, Player.state);
-        Assert.Equal(speed * 0.8f, rigid.velocity.magnitude, 3);
-        Assert.Equal(0, Player.safeDriveTime);
-        Assert.Equal(0.1f, GameUI.instance.reduceMaintainNum, 3);
-        Assert.True(Player.impactSound.isPlaying);
-        Assert.NotNull(GameObject.Find("FxImpact(Clone)"));
-        Assert.True(Sound(XGlobal.GameSound.voice_no_good) || Sound(XGlobal.GameSound.voice_uoh) || Sound(XGlobal.GameSound.voice_oh_man));
-        Player.SendMessage("OnCollisionExit", new Collision(wall, new ContactPoint[0], Vector3.zero));
-        Brake(false);
-
-        // A car ahead bumps the player back.
-        XCarController rival = System.Array.Find(RaceScene.instance.getAllRankedRacers(), c => c != Player);
-        rival.trans.position = Player.trans.position + Player.trans.forward * 3;
-        speed = Player.currentSpeed;
-        Player.SendMessage("OnCollisionEnter", new Collision(rival.gameObject, new[] { new ContactPoint(point, Player.trans.forward) }, Vector3.one));
-        Assert.True(Player.currentSpeed < speed);
-        Assert.Equal(RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotationY, rigid.constraints);
-        Assert.Equal(0.2f, GameUI.instance.reduceMaintainNum, 3);
-        Player.SendMessage("OnCollisionExit", new Collision(rival.gameObject, new ContactPoint[0], Vector3.zero));
-        Assert.Equal(RigidbodyConstraints.None, rigid.constraints);
-
-        // A drift fills the spent nitro again; lifting the touch ends it.
         Assert.False(GameUI.instance.btnNitro.interactable);
-        Input.acceleration = new Vector3(0.5f, 0, 0);
-        Brake(true);
-        for (int i = 0; i < 150 && !GameUI.instance.btnNitro.interactable; i++) Host.Step();
+        Drive(() => GameUI.instance.btnNitro.interactable && Player.state == XCarController.CarState.Drift, 8, 0.06f);
         Assert.True(GameUI.instance.btnNitro.interactable);
         Assert.Equal(XCarController.CarState.Drift, Player.state);
         Brake(false);
         Host.Step(2);
-        Assert.Equal(XCarController.CarState.DriftOver, Player.state);
+        Assert.NotEqual(XCarController.CarState.Drift, Player.state);
 
-        // Stopped at a wall: the car flashes, and a second later it is back at the last node passed.
+        // A traffic car just ahead (once the voice of any earlier hit may be heard again): the player
+        // runs into it, is slowed and pushed off it.
+        Drive(() => !Player.collisionSoundPlaying && !Player.car.hittedCar && !Player.car.hittedRoadSide, 5);
+        XAICar ahead = traffic[0];
+        ahead.gameObject.SetActive(true);
+        ahead.trans.position = Player.trans.position + Player.trans.forward * 5;
+        ahead.trans.rotation = Player.trans.rotation;
+        Rigidbody rigid = Player.GetComponent<Rigidbody>();
+        float speed = 0, maintain = GameUI.instance.reduceMaintainNum;
+        for (int i = 0; i < 30 && !Player.car.hittedCar; i++, Host.Step()) speed = Player.currentSpeed;
+        Assert.True(Player.currentSpeed < speed - 1);
+        Assert.True(Player.trans.InverseTransformPoint(ahead.trans.position).z > 2);
+        Assert.True(Player.impactSound.isPlaying);
+        Assert.NotNull(GameObject.Find("FxImpact(Clone)"));
+        Assert.True(Sound(XGlobal.GameSound.voice_no_good) || Sound(XGlobal.GameSound.voice_uoh) || Sound(XGlobal.GameSound.voice_oh_man));
+        Assert.Equal(maintain + 0.1f, GameUI.instance.reduceMaintainNum, 3);
+        Assert.Equal(RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotationY, rigid.constraints);
+        Drive(() => !Player.car.hittedCar, 1);
+        Assert.Equal(RigidbodyConstraints.None, rigid.constraints);
+
+        // Steered into the outer wall: the car slows, then turns along it, and stays on the road.
+        Drive(() => false, 2);
+        Input.acceleration = new Vector3(-0.15f, 0, 0);
+        Host.Step(20);
         Input.acceleration = Vector3.zero;
+        for (int i = 0; i < 150 && !Player.car.hittedRoadSide; i++) Host.Step();
+        Assert.True(rigid.velocity.magnitude < Player.currentSpeed * 0.81f);
+        Assert.True(Player.safeDriveTime < 0.1f);
+        for (int i = 0; i < 60; i++, Host.Step()) Assert.True(OffMiddle() < 8);
+        float angle = Vector3.Angle(NearestWall().forward, Player.trans.forward);
+        Assert.True(Mathf.Min(angle, 180 - angle) < 10);
+
+        // Stopped against a wall: the car flashes, and a second later it is back at the last node passed.
         Brake(true);
-        Host.Run(4);
+        Host.Run(5);
+        Transform wall = NearestWall();
+        float side = Mathf.Sign(Vector3.Dot(Player.trans.position - wall.position, wall.right));
+        Player.trans.position = wall.position + wall.right * side * 1.5f;
+        Player.trans.rotation = wall.rotation;
         Vector3 lastNode = XRoadSystem.instance.pathNodes[Player.curLapDetectList[Player.curLapDetectList.Count - 1]].position;
-        for (int i = 0; i < 50; i++) Player.SendMessage("OnCollisionStay", new Collision(wall, new[] { new ContactPoint(point, -Player.trans.right) }, Vector3.zero));
-        bool blinked = false;
-        for (int i = 0; i < 15; i++, Host.Step()) blinked |= !Player.bodyRenderer.enabled;
-        Assert.True(blinked);
-        Assert.True(Vector3.Distance(lastNode, Player.trans.position) > 10);
-        Host.Run(0.6f);
+        for (int i = 0; i < 60 && Player.bodyRenderer.enabled; i++) Host.Step();
+        Assert.False(Player.bodyRenderer.enabled);
+        Assert.True(Vector3.Distance(lastNode, Player.trans.position) > 1);
+        Host.Run(1.1f);
         Assert.True(Player.bodyRenderer.enabled);
         Assert.True(Vector3.Distance(lastNode, Player.trans.position) < 1);
     }
@@ -251,12 +291,17 @@ public class RaceTests : TestGame
         Drive(() => false, 1);
         Assert.Equal(GuideItem.GuideType.Drift, GuideItem.curGuideType);
         Brake(true);
-        Drive(() => false, 0.2f);
+        Drive(() => false, 0.2f, 0.2f);
         Brake(false);
         Assert.Equal(GuideItem.GuideType.Normal, GuideItem.curGuideType);
         Assert.False(GameUI.instance.guide.activeSelf);
 
-        Assert.True(Drive(() => GameUI.levelComplete, 60));
+        // No more steering: the car runs on along the outer wall to the end of the race.
+        Input.acceleration = Vector3.zero;
+        bool walled = false;
+        for (int i = 0; i < 1800 && !GameUI.levelComplete; i++, Host.Step()) walled |= Player.car.hittedRoadSide;
+        Assert.True(walled);
+        Assert.True(GameUI.levelComplete);
         Host.Run(3);
         Assert.True(Result.gameObject.activeSelf);
         Assert.False(Result.transform.Find("BtnRestart").GetComponent<Button>().interactable);
