@@ -217,6 +217,7 @@ public class UILoading : MonoBehaviour
     void init()
     {
         loadingComplete = false;
+        loadingOperation = null;
 
         taped = false;
 

@@ -11,12 +11,16 @@ public class EventTests : TestGame
     static Transform Cell(int i) => Result.verticalScrollRect.transform.GetChild(i);
     static string CellText(int i, string path) => Cell(i).Find(path).GetComponent<Text>().text;
 
-    /// <summary>From the garage's Event button; returns once the event's race has loaded.</summary>
+    /// <summary>
+    /// From the garage's Event button, the garage loaded again by the loading screen as after a race;
+    /// returns once the event's race is loading.
+    /// </summary>
     static void StartEvent()
     {
         LocalDB.hasForceGuide = false;
         SceneSetup.RegisterAll();
         Host.LoadScene("Garage");
+        UILoading.LoadGarageLevel("Garage");
         Assert.True(Host.RunUntil(() => LocalDB.extraDataGetted));
         GameObject.Find("GarageScene").GetComponent<GarageScene>().onEventRace();
     }
