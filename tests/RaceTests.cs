@@ -54,13 +54,15 @@ public class RaceTests : TestGame
         StartRace(0, 0);
         Host.Step();
         Assert.Equal("1/2", GameUI.instance.lapTxt.text);
-        // The brake region at the bottom of the track slows the car to its cap before it leaves.
+        // The brake region at the bottom of the track slows the car to its cap before it leaves;
+        // out of it, the car speeds up again.
         Transform region = GameObject.Find("BrakeRegion").transform;
         float cap = region.GetComponent<XRoadBrakeRegion>().maxSpeedKPH / 3.6f;
         Assert.True(Drive(() => Vector3.Distance(region.position, Player.trans.position) < 80, 30));
         Assert.True(Player.currentSpeed > cap + 5);
         Assert.True(Drive(() => region.InverseTransformPoint(Player.trans.position).z > 79, 10));
         Assert.Equal(cap, Player.currentSpeed, 1);
+        Assert.True(Drive(() => Player.currentSpeed > cap + 1, 3));
         Assert.True(Drive(() => GameUI.levelComplete, 60));
 
         // The place shown is the player's among three; places 1 to 3 light 3 to 1 stars.
@@ -251,13 +253,13 @@ public class RaceTests : TestGame
         Assert.Equal(RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotationY, rigid.constraints);
         Drive(() => !Player.car.hittedCar, 1);
         Assert.Equal(RigidbodyConstraints.None, rigid.constraints);
+        ahead.gameObject.SetActive(false);
 
         // Steered into the outer wall: the car slows, then turns along it, and stays on the road.
         Drive(() => false, 2);
         Input.acceleration = new Vector3(-0.15f, 0, 0);
-        Host.Step(20);
-        Input.acceleration = Vector3.zero;
         for (int i = 0; i < 150 && !Player.car.hittedRoadSide; i++) Host.Step();
+        Input.acceleration = Vector3.zero;
         Assert.True(rigid.velocity.magnitude < Player.currentSpeed * 0.81f);
         Assert.True(Player.safeDriveTime < 0.1f);
         for (int i = 0; i < 60; i++, Host.Step()) Assert.True(OffMiddle() < 8);
@@ -271,9 +273,9 @@ public class RaceTests : TestGame
         float side = Mathf.Sign(Vector3.Dot(Player.trans.position - wall.position, wall.right));
         Player.trans.position = wall.position + wall.right * side * 1.5f;
         Player.trans.rotation = wall.rotation;
-        Vector3 lastNode = XRoadSystem.instance.pathNodes[Player.curLapDetectList[Player.curLapDetectList.Count - 1]].position;
         for (int i = 0; i < 60 && Player.bodyRenderer.enabled; i++) Host.Step();
         Assert.False(Player.bodyRenderer.enabled);
+        Vector3 lastNode = XRoadSystem.instance.pathNodes[Player.curLapDetectList[Player.curLapDetectList.Count - 1]].position;
         Assert.True(Vector3.Distance(lastNode, Player.trans.position) > 1);
         Host.Run(1.1f);
         Assert.True(Player.bodyRenderer.enabled);
