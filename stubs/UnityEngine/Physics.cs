@@ -50,7 +50,7 @@ namespace UnityEngine
             foreach (Rigidbody b in bodies)
             {
                 if (b.isKinematic) continue;
-                foreach (BoxCollider c in colliders.FindAll(x => x.gameObject == b.gameObject))
+                foreach (BoxCollider c in Array.FindAll(b.GetComponents<BoxCollider>(), x => x.enabled))
                 {
                     foreach (BoxCollider o in colliders)
                     {
@@ -121,7 +121,7 @@ namespace UnityEngine
                 if (overlap < -ContactOffset) return false;
                 if (overlap < depth) { depth = overlap; normal = axis; best = i; }
             }
-            if (Vector3.Dot(c.transform.position - o.transform.position, normal) < 0) normal = -normal;
+            if (Vector3.Dot(apart, normal) < 0) normal = -normal;
             Vector3[] corners = best < 2 ? oc : cc;
             float side = best < 2 ? 1 : -1, deepest = Extent(corners, normal, side);
             foreach (Vector3 p in corners)
@@ -153,14 +153,20 @@ namespace UnityEngine
         /// <summary>Half the box's diagonal on the ground plane: nothing farther from its centre touches it.</summary>
         internal float Reach()
         {
-            Vector3 half = Vector3.Scale(size, transform.lossyScale) / 2;
+            Vector3 half = Half();
             return new Vector2(half.x, half.z).magnitude;
+        }
+
+        /// <summary>Half the box's extents, by its size and the object's scale.</summary>
+        Vector3 Half()
+        {
+            return Vector3.Scale(size, transform.lossyScale) / 2;
         }
 
         /// <summary>The box's four corners on the ground plane, by its size and the object's scale.</summary>
         internal Vector3[] Corners()
         {
-            Vector3 half = Vector3.Scale(size, transform.lossyScale) / 2;
+            Vector3 half = Half();
             Vector3 x = transform.right * half.x, z = transform.forward * half.z, p = transform.position;
             return new[] { p + x + z, p + x - z, p - x - z, p - x + z };
         }
