@@ -50,10 +50,13 @@ public static class LocalDB
 	public static int getCarAccLevel(int car) { return PlayerPrefs.GetInt("CarAcc" + car, 0); }
 	public static int getCarNosSpeedLevel(int car) { return PlayerPrefs.GetInt("CarNosSpeed" + car, 0); }
 	public static int getCarHandleLevel(int car) { return PlayerPrefs.GetInt("CarHandle" + car, 0); }
-	public static void updateCarTopSpeedLevel(int car, int lv) { PlayerPrefs.SetInt("CarTopSpeed" + car, lv); }
-	public static void updateCarAccLevel(int car, int lv) { PlayerPrefs.SetInt("CarAcc" + car, lv); }
-	public static void updateCarNosSpeedLevel(int car, int lv) { PlayerPrefs.SetInt("CarNosSpeed" + car, lv); }
-	public static void updateCarHandleLevel(int car, int lv) { PlayerPrefs.SetInt("CarHandle" + car, lv); }
+	public static void updateCarTopSpeedLevel(int car, int lv) { PlayerPrefs.SetInt("CarTopSpeed" + car, lv); refreshCarLevels(car); }
+	public static void updateCarAccLevel(int car, int lv) { PlayerPrefs.SetInt("CarAcc" + car, lv); refreshCarLevels(car); }
+	public static void updateCarNosSpeedLevel(int car, int lv) { PlayerPrefs.SetInt("CarNosSpeed" + car, lv); refreshCarLevels(car); }
+	public static void updateCarHandleLevel(int car, int lv) { PlayerPrefs.SetInt("CarHandle" + car, lv); refreshCarLevels(car); }
+
+	/// <summary>The player's car data reads its levels again, so the next race runs at them.</summary>
+	private static void refreshCarLevels(int car) { XUser.instance.GetCarData(car).updateCarProperty(); }
 
 	/// <summary>Car 0 is the new player's car; the others are unlocked once bought.</summary>
 	public static bool isCarUnlocked(int car, string name) { return PlayerPrefs.GetInt("CarUnlocked" + name, car == 0 ? 1 : 0) == 1; }

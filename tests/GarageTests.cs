@@ -113,6 +113,11 @@ public class GarageTests : TestGame
         Tap("UpgradeCarDlg/TopSpeed/Btn-Upgrade");
         Assert.Equal(60, Gold());
         Assert.Equal(1, LocalDB.getCarTopSpeedLevel(0));
+
+        // The next race runs at the level bought, without a restart.
+        Tap("UpgradeCarDlg/Close");
+        Tap("Garage/Btn-Race", 3);
+        Assert.Equal(185, RaceScene.instance.playerCarEngine.topSpeedKPH);
     }
 
     [Fact]
