@@ -120,9 +120,13 @@ public class AudioPlayer : MonoBehaviour
 		for (int i = trans.childCount - 1; i >= 0; --i) {
 			childName = trans.GetChild (i).name;
 			// Old "Sound"/"Music" children are removed so a rerun doesn't duplicate sources;
-			// Destroy is deferred to the end of the frame.
+			// Destroy is deferred to the end of the frame, and refused in edit mode.
 			if (childName.StartsWith ("Sound") || childName.StartsWith ("Music")) {
-				Destroy (trans.GetChild (i).gameObject);
+				if (Application.isPlaying) {
+					Destroy (trans.GetChild (i).gameObject);
+				} else {
+					DestroyImmediate (trans.GetChild (i).gameObject);
+				}
 			}
 		}
 
@@ -196,18 +200,15 @@ public class AudioPlayer : MonoBehaviour
 			return;
 		}
 
+		// An entry with no clip keeps its place under a null name, so name and id stay aligned.
 		count = sounds.Count;
 		for (int i = 0; i < count; ++i) {
-			if (null != sounds [i].clip) {
-				soundNames.Add (sounds [i].clip.name);
-			}
+			soundNames.Add (null != sounds [i].clip ? sounds [i].clip.name : null);
 		}
 
 		count = musics.Count;
 		for (int i = 0; i < count; ++i) {
-			if (null != musics [i].clip) {
-				musicNames.Add (musics [i].clip.name);
-			}
+			musicNames.Add (null != musics [i].clip ? musics [i].clip.name : null);
 		}
 	}
 

@@ -13,7 +13,7 @@ public class AudioTests : TestGame
         GameObject go = new GameObject("AudioPlayer");
         go.SetActive(false);
         AudioPlayer p = go.AddComponent<AudioPlayer>();
-        p.sounds = new List<Set> { new Set { clip = Clip("click"), volume = 0.5f }, new Set { clip = Clip("engine"), loop = true } };
+        p.sounds = new List<Set> { new Set(), new Set { clip = Clip("click"), volume = 0.5f }, new Set { clip = Clip("engine"), loop = true } };
         p.musics = new List<Set> { new Set { clip = Clip("garage"), loop = true }, new Set { clip = Clip("race"), loop = true, volume = 0.8f } };
         go.SetActive(true);
         return p;
@@ -29,8 +29,9 @@ public class AudioTests : TestGame
 
         p.playSound("nope");
         Assert.False(click.isPlaying || engine.isPlaying);
+        // The entry with no clip before them keeps the names on their own sources.
         p.playSound("click");
-        p.playSound(1);
+        p.playSound(2);
         Assert.True(click.isPlaying && engine.isPlaying);
         Host.Run(1.5f);
         Assert.False(click.isPlaying);
