@@ -317,7 +317,7 @@ public class Garage_ModShop : MonoBehaviour {
         uiOperateColor.transform.Find("Icon").gameObject.SetActive(false);
 		if (garageMain.curColorIdx > 9) {
 			ChangeOrResetSticker (garageMain.curColorIdx - 9);
-			XUser.instance.GetCarData (garageMain.curCarIdx).color = stickerColor1;
+			XUser.instance.GetCarData (garageMain.curCarIdx).color = garageMain.curColorIdx == 11 ? stickerColor2 : stickerColor1;
 		} else {
 			XUser.instance.GetCarData (garageMain.curCarIdx).color = XGlobal.instance.carColors [garageMain.curColorIdx];
 		}
@@ -528,10 +528,10 @@ public class Garage_ModShop : MonoBehaviour {
         uiOperateTails.transform.Find("Btn-Confirm").GetComponent<Button>().interactable=false;
         uiOperateTails.transform.Find("ads").gameObject.SetActive(false);
         ResetConfirmText(LocalDB.UpStateCar.TAIL,0);
+        uiOperateTails.transform.Find ("Icon").gameObject.SetActive (false);
         if(ModcarCurTailIndex!=-1){
             OnTailSelectInit(ModcarCurTailIndex);
         }
-        uiOperateTails.transform.Find ("Icon").gameObject.SetActive (false);
     }
 
     void OnTailSelectInit(int value){

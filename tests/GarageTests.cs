@@ -182,6 +182,11 @@ public class GarageTests : TestGame
         Tap("ModShop/OperatePainting/Btn-Confirm");
         Assert.Equal(1, Diamonds());
         Assert.Equal(5, LocalDB.getCarCurSTATE(0, LocalDB.UpStateCar.COLOR));
+
+        LocalDB.updateDiamond(10);
+        Pick(row, 11);
+        Tap("ModShop/OperatePainting/Btn-Confirm");
+        Assert.Equal(XGameConfigs.instance.cars[0].decalColor2, XUser.instance.GetCarData(0).color);
     }
 
     [Fact]
