@@ -88,16 +88,24 @@ public class UIProgressBar : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the width at once and colours by fill ratio: above 0.5 green, above 0.3 orange,
-    /// otherwise red.
+    /// Sets the width at once, stopping a running tween, and with updateColor colours by fill
+    /// ratio: above 0.5 green, above 0.3 orange, otherwise red.
     /// </summary>
     public void setValueNoTween(float value, bool updateColor = false)
     {
         progValue = Mathf.Clamp(value, 0, maxValue_);
         progSize = valueToSize(progValue);
 
+        if (co != null)
+        {
+            StopCoroutine(co);
+        }
         valueTransform.sizeDelta = new Vector2(progSize, valueTransform.sizeDelta.y);
 
+        if (!updateColor)
+        {
+            return;
+        }
         float progRatio = progValue / maxValue_;
         if (progRatio > 0.5f)
         {

@@ -38,12 +38,15 @@ public class ScriptsTests : TestGame
         Host.Run(0.3f);
         Assert.Equal(150, fill.rectTransform.sizeDelta.x, 3);
 
+        Color before = fill.color;
         progress.setValueNoTween(0.8f);
         Assert.Equal(new Vector2(120, 20), fill.rectTransform.sizeDelta);
+        Assert.Equal(before, fill.color);
+        progress.setValueNoTween(0.8f, true);
         Assert.Equal(new Color(1f, 0.5f, 0, 1), fill.color);
-        progress.setValueNoTween(5);
+        progress.setValueNoTween(5, true);
         Assert.Equal(Color.green, fill.color);
-        progress.setValueNoTween(0.2f);
+        progress.setValueNoTween(0.2f, true);
         Assert.Equal(Color.red, fill.color);
     }
 
