@@ -564,10 +564,10 @@ public class RaceScene : MonoBehaviour
                 if (checkReverInterval > CHECK_REVERSE_INTERVAL)
                 {
                     checkReverInterval = 0;
-                    // The 101 degree threshold for leaving wrong-way mode and the 99 degree
+                    // The 99 degree threshold for leaving wrong-way mode and the 101 degree
                     // threshold for entering it leave a gap between them, so the state does not
                     // flicker near 100 degrees.
-                    if (Vector3.Angle(playerCarEngine.trans.forward, roadSystem.GetPathNodeDirection(nt)) < 101)
+                    if (Vector3.Angle(playerCarEngine.trans.forward, roadSystem.GetPathNodeDirection(nt)) < 99)
                     {
                         reverseDir = false;
                         GameUI.instance.updateReverseState(false);
@@ -591,7 +591,7 @@ public class RaceScene : MonoBehaviour
             {
                 checkReverInterval = 0;
                 
-                if (Vector3.Angle(playerCarEngine.trans.forward, roadSystem.GetPathNodeDirection(playerCarEngine.curTargetIdx)) > 99)
+                if (Vector3.Angle(playerCarEngine.trans.forward, roadSystem.GetPathNodeDirection(playerCarEngine.curTargetIdx)) > 101)
                 {
                     reverseDir = true;
                     GameUI.instance.updateReverseState(true);
@@ -818,7 +818,9 @@ public class RaceScene : MonoBehaviour
             {
                 if (d1 != d2)
                 {
-                    int lapCount = p1v1;
+                    // The laps the car ahead leads by are added at the end, so the walk stops at
+                    // d2 even when it meets d2 at the wrap.
+                    int lapCount = 0;
                     // The index wraps to 0 after the last node. Passing d2 at the wrap takes one
                     // lap off lapCount, and the walk stops once lapCount goes below zero, so a bad
                     // d2 can't keep it looping forever.
@@ -916,7 +918,7 @@ public class RaceScene : MonoBehaviour
             {
                 if (d1 != d2)
                 {
-                    int lapCount = p1v1;
+                    int lapCount = 0;
                     for (int n1 = d1; n1 != d2; n1--)
                     {
                         if (n1 < 0)
@@ -1344,6 +1346,15 @@ public class RaceScene : MonoBehaviour
             {
                 min_wheel = UnityEngine.Random.Range(1, 9);
                 SetWheelbyIndexInAI(min_wheel, xc.gameObject);
+                // As for the player's car, the controller turns the wheels of the set shown.
+                Transform wheelSet = xc.transform.Find("Wheels/Wheel" + min_wheel);
+                if (wheelSet != null)
+                {
+                    xc.wheelFL = wheelSet.Find("Wheel_L");
+                    xc.wheelFR = wheelSet.Find("Wheel_R");
+                    xc.wheelRL = wheelSet.Find("Wheel_Back_L");
+                    xc.wheelRR = wheelSet.Find("Wheel_Back_R");
+                }
             }
             else
             {

@@ -172,6 +172,8 @@ public class RankDlg : BasePopupUI
             }
             catch (Exception e)
             {
+                // A half-filled table is dropped, so the failure shows as for an empty response.
+                rankInfo = null;
                 LogManager.LogError("parse rank json data error\n" + e.StackTrace);
             }
         }

@@ -156,9 +156,9 @@ public class RatingDlg : BasePopupUI
         if (XGlobal.instance.curCfgMatch.type == XGameConfigs.MatchType.TimeTrail)
         {
             float inTime = RaceScene.instance.playerCarEngine.totalRunTime;
-            // Time trial: the tightest threshold the run meets sets the place. Assuming thresholds
-            // ascend, with 3 thresholds meeting index 0 gives place 3 and meeting index 2 gives
-            // place 1. Meeting none keeps 4.
+            // Time trial: the tightest threshold the run meets sets the place. The thresholds
+            // descend (loosest first), so with 3 thresholds meeting index 0 gives place 3 and
+            // meeting index 2 gives place 1. Meeting none keeps 4.
             for (int i = timeStars.Length - 1; i >= 0; --i)
             {
                 if (inTime <= timeStars[i])
@@ -322,9 +322,10 @@ public class RatingDlg : BasePopupUI
         {
             Go.killAllTweensWithTarget(totalScore);
             totalScore.text = totalScoreNum.ToString();
-            // On skip, the coin text copies the score without the VIP multiplier. The finished
-            // tween shows the multiplied value.
-            totalCoin.text = totalScore.text;
+            // On skip, the coin text shows the gold credited, with the VIP multiplier, as the
+            // finished tween does.
+            float vipExtraReward = LocalDB.vipLv >= 0 ? XGlobal.instance.vipSet[LocalDB.vipLv].levelReward : 0;
+            totalCoin.text = ((int)(totalScoreNum * (1f + vipExtraReward))).ToString();
             for (int i = 0; i < tipItems.Count; ++i)
             {
                 Go.killAllTweensWithTarget(tipItems[i]);

@@ -15,12 +15,10 @@ public class XGameConfigs : MonoBehaviour
 	
 	private void Awake()
 	{	
-		// This is called before the duplicate check, so a second copy also survives scene loads
-		// but never becomes instance.
-		DontDestroyOnLoad (gameObject);
-		
+		// A second copy never becomes instance and is not kept across scene loads.
 		if(instance != null){ Debug.LogWarning("Already has XGameConfigs object."); return; }
 		instance = this;
+		DontDestroyOnLoad (gameObject);
 		
 		if(Application.isPlaying)
             addSalt();
